@@ -167,7 +167,7 @@ namespace WBP_Office {
                         tempData.ID = tempStr.ToString().ToUpper();
 
                         tempData.ConnectType = (ConnectType)message[12];
-                        tempData.Mea_times = message[14] * 4096 + message[15] * 256 + message[16];
+                        tempData.Mea_times = message[14] * 65536 + message[15] * 256 + message[16];
                         for (int i = 0; i < 5; i++) {
                             tempData.ErrorCount[i] = message[18 + i * 3] * 256 + message[19 + i * 3];
                         }

@@ -32,7 +32,7 @@ namespace WBP_Office {
         /// <summary>
         /// 初始化Variable
         /// </summary>
-        private readonly Variable _Variable = new Variable(BaudRate: Connection.Enum.BaudRate.Speed_115200, ProductID: 1241, VendorID: 0xB554,
+        private readonly Variable _Variable = new Variable(BaudRate: Connection.Enum.BaudRate.Speed_115200, ProductID: 0xB554, VendorID: 1241,
             BleSetting: new Variable.BLE_Information(Name: BLEName, Service: "65520", TX: "65521", RX: "65522", PayLoad: 20));
 
         /// <summary>
@@ -161,6 +161,7 @@ namespace WBP_Office {
                         //trim success messageInfo => resolve
                         if (PrivateFunction.ChecksumOK(new List<byte>(temp))) {
                             command = ReceiveMessage.Resolve(temp);
+                            base.CallOnReceived(command);
                             messageReceiced.Clear();
                             messageLength = 0;
                             SuccessResolve = true;
