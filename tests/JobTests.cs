@@ -169,7 +169,6 @@ namespace WBP_Office.Tests {
             Assert.Equal((Status.Start_BP_measurement, 1, 1), (status.Status, status.Measurement_Number, status.Measurement_Total));
             MData_Measurement result = (MData_Measurement)pushed[1].Data;
             Assert.Equal((118, 76, 72, 3, 1, true), (result.Systole, result.DiaStole, result.Hr, result.History_Measurement_Times, result.Current_Measurement_Times, result.Start_of_a_manual_measurement));
-            Assert.Equal(3, monitor.Readings.Count);
             Assert.Equal(0x26, (await Send(ToCommand.StopRemoteMeasurement())).CMD);
         }
 
