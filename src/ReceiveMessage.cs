@@ -125,7 +125,7 @@ namespace WBP_Office {
                         tempData.FMVersion = tempStr.ToString().Replace('\0', ' ').TrimEnd();
 
                         if (message[39] == 0) {// test with wachBP office
-                            tempData.FMDate = new DateTime(TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).Ticks);
+                            tempData.FMDate = DateTimeOffset.MinValue;
                         }
                         else {
                             tempData.FMDate = new DateTime(2000 + message[38], message[39], message[40]);
@@ -139,7 +139,7 @@ namespace WBP_Office {
                         tempData.IHB = tempBA[0];
 
                         tempData.BatteryVoltage = message[44] / (float)10;
-                        tempData.ProtocolID = string.Format("V{0}.{1}.{2}", message[45].ToString()[0], message[45].ToString()[1], message[46]);
+                        tempData.ProtocolID = string.Format("V{0}.{1}.{2}", message[45].ToString("00")[0], message[45].ToString("00")[1], message[46]);
                         tempData.arrhythmiaDisplay = (arrhythmiaDisplay)message[47];
                         result.Data = tempData;
                         break;

@@ -32,13 +32,13 @@ namespace WBP_Office {
         /// <summary>
         /// 初始化Variable
         /// </summary>
-        private readonly Variable _Variable = new Variable(BaudRate: Connection.Enum.BaudRate.Speed_115200, ProductID: 0xB554, VendorID: 1241,
-            BleSetting: new Variable.BLE_Information(Name: BLEName, Service: "65520", TX: "65521", RX: "65522", PayLoad: 20));
+        private readonly Connection.Variable _Variable = new Connection.Variable(BaudRate: Connection.Enum.BaudRate.Speed_115200, ProductID: 0xB554, VendorID: 1241,
+            BleSetting: new Connection.Variable.BLE_Information(Name: BLEName, Service: "65520", TX: "65521", RX: "65522", PayLoad: 20));
 
         /// <summary>
         /// Variable, 由此可取得連線設定值
         /// </summary>
-        public override Variable Variable {
+        public override Connection.Variable Variable {
             get {
                 return _Variable;
             }

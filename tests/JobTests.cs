@@ -96,6 +96,21 @@ namespace WBP_Office.Tests {
             Assert.Equal(id[..30], info.UserID);
             Assert.Equal(("1.0", new DateTime(2024, 5, 20), 250, true, true, true, 5.8f, "V1.0.2", arrhythmiaDisplay.IHB),
                 (info.FMVersion, info.FMDate.DateTime, info.MaxMemory, info.CBP, info.Afib, info.IHB, info.BatteryVoltage, info.ProtocolID, info.arrhythmiaDisplay));
+
+            //協定版本一位數, 韌體月份為0, 在UTC以西的時區
+            monitor.UserInfo[34] = 0;
+            monitor.UserInfo[40] = 9;
+            string zone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "America/New_York");
+            TimeZoneInfo.ClearCachedData();
+            try {
+                info = (UserInfo)(await Send(ToCommand.userInfoRead())).Data;
+                Assert.Equal((DateTimeOffset.MinValue, "V0.9.2"), (info.FMDate, info.ProtocolID));
+            }
+            finally {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
+            }
         }
 
         [Fact]
