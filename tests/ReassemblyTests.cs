@@ -57,6 +57,7 @@ namespace WBP_Office.Tests {
         public async Task NoiseBeforeTheHeaderIsSkipped() {
             List<Command> received = await Exchange(Report(new byte[] { 0x69, 0x00, 0x4D, 0x00 }.Concat(TimeFrame).ToArray()));
             Assert.Equal(0x0C, Assert.Single(received).CMD);
+            Assert.Equal(0x0C, Assert.Single(await Exchange(Report(0x69, 0x00), Report(TimeFrame))).CMD);
         }
 
         [Fact]
