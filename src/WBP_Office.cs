@@ -117,7 +117,7 @@ namespace WBP_Office {
                     messageReceiced.AddRange(EffectiveByte);
                 }
             }
-            else if (messageLength != 0 || messageReceiced.Count != 0) {//沒有MF的雜訊不加入
+            else if (messageReceiced.Count != 0) {//沒有MF的雜訊不加入
                 messageReceiced.AddRange(EffectiveByte);
             }
             #endregion
