@@ -17,8 +17,8 @@ namespace WBP_Office {
             };
 
             #region first resolve
-            if (message[5] == (byte)0x91 && message.Length == 8) {//收到"NACK"設定 CMD = 0x91
-                result.CMD = 0x91;
+            if (message[5] == (byte)Enum.Command.NACK && message.Length == 8) {//收到"NACK"設定 CMD = 0x91
+                result.CMD = (byte)Enum.Command.NACK;
             }
             #endregion
 
@@ -84,7 +84,7 @@ namespace WBP_Office {
                                 PVR_length = message[i + 11] * 256 + message[i + 12],
                                 CSBP = message[i + 13],
                                 CPP = message[i + 14],
-                                AverageCalculationWhenMeasurement = (message[8] == 1) ? true : false
+                                AverageCalculationWhenMeasurement = message[8] == 1
                             });
                         }
                         result.Data = mDatas;
@@ -138,7 +138,7 @@ namespace WBP_Office {
                         tempData.Afib = tempBA[1];
                         tempData.IHB = tempBA[0];
 
-                        tempData.BatteryVoltage = message[44] / (float)10;
+                        tempData.BatteryVoltage = message[44] / 10f;
                         tempData.ProtocolID = string.Format("V{0}.{1}.{2}", message[45].ToString("00")[0], message[45].ToString("00")[1], message[46]);
                         tempData.arrhythmiaDisplay = (arrhythmiaDisplay)message[47];
                         result.Data = tempData;
@@ -178,7 +178,7 @@ namespace WBP_Office {
                     }
                 case Enum.Command.timeRead: {
                         DateTime dateTime;
-                        if (message[5] == 0x91) {
+                        if (message[5] == (byte)Enum.Command.NACK) {
                             dateTime = new DateTime(0L, DateTimeKind.Utc);
                         }
                         else {
@@ -295,7 +295,7 @@ namespace WBP_Office {
                                 CPP = message[k + 14],
                                 History_Measurement_Times = count,
                                 Current_Measurement_Times = Current_Measurement_Times,
-                                AverageCalculationWhenMeasurement = (message[10] == 1) ? true : false
+                                AverageCalculationWhenMeasurement = message[10] == 1
                             };
                             result.Data = mDatas;
                         }
