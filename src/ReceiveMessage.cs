@@ -277,7 +277,7 @@ namespace WBP_Office {
                             else {
                                 dateTime = new DateTime(year, month, day, hour, minute, 0);
                             }
-                            MData_Measurement mDatas = new MData_Measurement {
+                            MData_Measurement mData = new MData_Measurement {
                                 Index = (k - 12) / 15,
                                 Condition = message[k],
                                 Systole = message[k + 1],
@@ -297,7 +297,7 @@ namespace WBP_Office {
                                 Current_Measurement_Times = Current_Measurement_Times,
                                 AverageCalculationWhenMeasurement = message[10] == 1
                             };
-                            result.Data = mDatas;
+                            result.Data = mData;
                         }
                         break;
                     }

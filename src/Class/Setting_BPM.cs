@@ -57,22 +57,22 @@ namespace WBP_Office.Class
         /// </summary>
         public override bool Equals(object? obj)
         {
-            Setting_BPM? pointer = obj as Setting_BPM;
-            if (pointer == null)
+            Setting_BPM? other = obj as Setting_BPM;
+            if (other == null)
             {
                 return false;
             }
-            if (pointer.AUS_HI_infPressure.Equals(AUS_HI_infPressure))
+            if (other.AUS_HI_infPressure.Equals(AUS_HI_infPressure))
             {
-                if (pointer.HI_infPressure.Equals(HI_infPressure))
+                if (other.HI_infPressure.Equals(HI_infPressure))
                 {
-                    if (pointer.SoftSWSET1.Equals(SoftSWSET1))
+                    if (other.SoftSWSET1.Equals(SoftSWSET1))
                     {
-                        if (pointer.RestTime.Equals(RestTime))
+                        if (other.RestTime.Equals(RestTime))
                         {
-                            if (pointer.IntervalTime.Equals(IntervalTime))
+                            if (other.IntervalTime.Equals(IntervalTime))
                             {
-                                if (pointer.AutoMeasureNumber.Equals(AutoMeasureNumber))
+                                if (other.AutoMeasureNumber.Equals(AutoMeasureNumber))
                                 {
                                     return true;
                                 }

@@ -51,8 +51,8 @@ namespace WBP_Office.Class
         /// </summary>
         public override bool Equals(object? obj)
         {
-            Setting_BPM_Function? pointer = obj as Setting_BPM_Function;
-            return pointer == null ? false : pointer.Func_Set1.Equals(Func_Set1);
+            Setting_BPM_Function? other = obj as Setting_BPM_Function;
+            return other != null && other.Func_Set1.Equals(Func_Set1);
         }
         public override int GetHashCode()
         {
