@@ -21,7 +21,7 @@ namespace WBP_Office {
                 case global::WBP_Office.Enum.Command.userIDWrite:
                     return 5000;
                 case global::WBP_Office.Enum.Command.StopRemoteMeasurement:
-                    Result = new Connection.Class.Command { CMD = 0x26 };
+                    Result = new Connection.Class.Command { CMD = (byte)global::WBP_Office.Enum.Command.StopRemoteMeasurement };
                     return 100;
                 default:
                     return base.WaitForCallBack(Command, ref Result);
@@ -78,7 +78,7 @@ namespace WBP_Office {
             //px: 0x69 0x00 0x04 0x4D 0x00 0x01 0x9C 0x01 0x00 0x9F 0x5E
             //px: 0x4D 0x20 0x04 0x80 0x20 0x00 0x4D 0x00 0x01 0x9C 0x01 0x01 0xA0 0x5F
             if (messageLength == 0) {
-                int index = default;
+                int index = 0;
                 while (index != -1) {
                     index = Array.IndexOf(EffectiveByte, Header, index);
                     if (index != -1) {
@@ -124,7 +124,7 @@ namespace WBP_Office {
 
             #region message length
             //messageInfo.length == 0 (MF規則) && messageInfo.Count >= 4 意即 B1, B2, B3, B4皆存在 && B1==MF && B2==Device => 設定訊息長度
-            if (messageLength == 0 && messageReceiced.Count >= 4 && messageReceiced.Count >= 2 && messageReceiced[0] == Header && messageReceiced[1] == (byte)Device) {
+            if (messageLength == 0 && messageReceiced.Count >= 4 && messageReceiced[0] == Header && messageReceiced[1] == Device) {
                 messageLength = messageReceiced[2] * 256 + messageReceiced[3];
             }
             #endregion
