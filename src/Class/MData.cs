@@ -73,7 +73,7 @@ namespace WBP_Office.Class
                             // The raw CSBP holds the error number in this case, for example "ER
                             // 12".
                             list.Add($"ER {_CSBP}");
-                        };
+                        }
                         break;
                     case 2:
                         list.Add("5");
@@ -82,7 +82,7 @@ namespace WBP_Office.Class
                         // Raw systole 70 is shown as the letter F instead of a number.
                         if (_Systole == 70)
                         {
-                            list.Add($"ER F");
+                            list.Add("ER F");
                         }
                         else
                         {
@@ -105,11 +105,11 @@ namespace WBP_Office.Class
                 // Zero means no rate and gets no code, which keeps it apart from LO.
                 if (_Hr != 0 && _Hr < 30)
                 {
-                    list.Add($"LO");
+                    list.Add("LO");
                 }
                 if (_Hr >= 240)
                 {
-                    list.Add($"HI");
+                    list.Add("HI");
                 }
                 return list;
             }
