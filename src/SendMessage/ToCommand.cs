@@ -31,7 +31,7 @@ namespace WBP_Office.SendMessage {
             result.AddRange(new byte[] { 0x4D, 0xFF, 0x00, 0x04, CMD, (byte)dataFormat });
             result.AddRange(PrivateFunction.GetChecksum(result.ToArray()));
 
-            return new Connection.Class.Message(CMD, result.ToArray());
+            return new Message(CMD, result.ToArray());
         }
         /// <summary>
         /// 讀取藍芽名稱
@@ -54,8 +54,7 @@ namespace WBP_Office.SendMessage {
             temp.AddRange(new byte[] { 0x4D, 0xFF, 0x00, LengthL, CMD, });
 
             key = key.Substring(0, Math.Min(Message_Length, key.Length));
-            List<char> _temp = new List<char>(key.ToCharArray());
-            _temp.ForEach(x => temp.Add((byte)x));
+            temp.AddRange(key.Select(x => (byte)x));
             for (int i = 0; i < Message_Length - key.Length; i++) {
                 temp.Add(0x00);
             }
@@ -168,7 +167,7 @@ namespace WBP_Office.SendMessage {
 
             ID = ID.Substring(0, Math.Min(Message_Length, ID.Length));
             result.AddRange(Encoding.ASCII.GetBytes(ID));
-            result.AddRange(new byte[Message_Length - ID.Count()]);
+            result.AddRange(new byte[Message_Length - ID.Length]);
             result.AddRange(PrivateFunction.GetChecksum(result));
             return new Message(CMD, result.ToArray());
         }
