@@ -14,13 +14,13 @@ using Xunit;
 
 namespace WBP_Office.Tests {
     /// <summary>
-    /// 每項工作一個測試: WBP_Office 依 ID 開啟血壓計替身
+    /// WBP_Office 依 ID 開啟血壓計替身, 送出命令並讀回覆
     /// </summary>
-    public class JobTests {
+    public class CommandTests {
         private readonly MonitorStandIn monitor;
         private readonly WBP_Office office;
 
-        public JobTests() {
+        public CommandTests() {
             ConnectedDevice.Present.Clear();
             monitor = new MonitorStandIn();
             office = new WBP_Office("");
