@@ -23,7 +23,7 @@ namespace WBP_Office {
         }
 
         internal static bool ChecksumOK(List<byte> byteList) {
-            int length = byteList.Count();
+            int length = byteList.Count;
             if (length < 2) {
                 return false;
             }
