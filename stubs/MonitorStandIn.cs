@@ -153,16 +153,23 @@ namespace Stubs {
         }
 
         /// <summary>
-        /// [0x4D, 0x42, 長度, CMD, data, checksum], 切成 input report 送出
+        /// [0x4D, 0x42, 長度, CMD, data, checksum]
         /// </summary>
-        private void Send(byte CMD, IEnumerable<byte> data) {
+        public static byte[] Frame(byte CMD, IEnumerable<byte> data) {
             List<byte> frame = new List<byte> { 0x4D, 0x42, 0x00, 0x00, CMD };
             frame.AddRange(data);
             frame[2] = (byte)((frame.Count - 2) >> 8);
             frame[3] = (byte)(frame.Count - 2);
             int checksum = frame.Sum(x => x);
             frame.AddRange(new byte[] { (byte)(checksum / 256), (byte)(checksum % 256) });
-            foreach (byte[] chunk in frame.Chunk(Name == null ? 62 : 20)) {
+            return frame.ToArray();
+        }
+
+        /// <summary>
+        /// 一個 frame 切成 input report 送出
+        /// </summary>
+        private void Send(byte CMD, IEnumerable<byte> data) {
+            foreach (byte[] chunk in Frame(CMD, data).Chunk(Name == null ? 62 : 20)) {
                 byte[] report = new byte[Name == null ? 64 : chunk.Length + 2];
                 report[1] = (byte)chunk.Length;
                 chunk.CopyTo(report, 2);

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Connection;
 using Connection.Class;
+using Stubs;
 using WBP_Office.SendMessage;
 using Xunit;
 
@@ -23,20 +24,12 @@ namespace WBP_Office.Tests {
             }
         }
 
-        private static byte[] Frame(params byte[] body) {
-            List<byte> frame = new List<byte> { 0x4D, 0x42, (byte)((body.Length + 2) >> 8), (byte)(body.Length + 2) };
-            frame.AddRange(body);
-            int sum = frame.Sum(x => x);
-            frame.AddRange(new[] { (byte)(sum / 256), (byte)(sum % 256) });
-            return frame.ToArray();
-        }
-
         private static byte[] Report(params byte[] data) {
             return new byte[] { 0x00, (byte)data.Length }.Concat(data).Concat(new byte[64 - 2 - data.Length]).ToArray();
         }
 
-        private static readonly byte[] TimeFrame = Frame(0x0C, 0x00, 24, 5, 6, 7, 8, 9);
-        private static readonly byte[] FunctionFrame = Frame(0x10, 0x81);
+        private static readonly byte[] TimeFrame = MonitorStandIn.Frame(0x0C, new byte[] { 0x00, 24, 5, 6, 7, 8, 9 });
+        private static readonly byte[] FunctionFrame = MonitorStandIn.Frame(0x10, new byte[] { 0x81 });
 
         private static async Task<List<Command>> Exchange(params byte[][] reports) {
             ScriptedDevice device = new ScriptedDevice { Reports = reports };
